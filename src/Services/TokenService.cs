@@ -1,0 +1,130 @@
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.Options;
+using Microsoft.IdentityModel.Tokens;
+using System.IdentityModel.Tokens.Jwt;
+using System.Security.Claims;
+using System.Text;
+using TestAPI.Controllers.Models.Database;
+using TestAPI.Controllers.Models.Responses;
+using TestAPI.Data;
+using TestAPI.Domain.Models;
+using TestAPI.Domain.Models.Database;
+using TestAPI.Services.Interfaces;
+
+namespace TestAPI.Services
+{
+    public class TokenService : ITokenService
+    {
+
+        private readonly TokenOptions _tokenOptions;
+        private readonly DatabaseContext _dbContext;
+
+        public TokenService(IOptions<TokenOptions> tokenOptions, DatabaseContext dbContext)
+        {
+            _tokenOptions = tokenOptions.Value;
+            _dbContext = dbContext;
+        }
+
+        public async Task<string> GenerateBearerTokenAsync(User user)
+        {
+            var expiry = DateTimeOffset.Now.AddMinutes(15);
+
+            var userClaims = GetClaimsForUserAsync(user);
+
+            var token = await Task.Run(() => CreateToken(expiry, userClaims));
+            return token;
+        }
+
+        public async Task<string> GenerateRefreshTokenAsync(User user)
+        {
+            var expiry = DateTimeOffset.Now.AddDays(30);
+
+            var userClaims = GetClaimsForUserAsync(user);
+
+            var token = await Task.Run(() => CreateToken(expiry, userClaims));
+            return token;
+        }
+        private string CreateToken(DateTimeOffset expiryDate, IEnumerable<Claim> claims)
+        {
+            var symmetricKey = new SymmetricSecurityKey(Encoding.ASCII.GetBytes(_tokenOptions.SigningKey));
+            var credentials = new SigningCredentials(symmetricKey, "HS256");
+            var jwtToken = new JwtSecurityToken(_tokenOptions.Issuer,
+                _tokenOptions.Audience,
+                claims,
+                issuedAt: DateTime.Now,
+                expires: expiryDate.DateTime,
+                signingCredentials: credentials);
+
+            var tokenHandler = new JwtSecurityTokenHandler().WriteToken(jwtToken);
+            return tokenHandler;
+        }
+        public async Task<TokenInfo?> RefreshBearerTokenAsync(TokenInfo oldToken)
+        {
+            var principal = GetPrincipalFromToken(oldToken.AccessToken);
+            var refreshPrincipal = GetPrincipalFromToken(oldToken.RefreshToken, validateLifetime: true);
+
+            if (principal == null || refreshPrincipal == null)
+            {
+                return null;
+            }
+
+            var principalId = principal.FindFirst(ClaimTypes.NameIdentifier)?.Value;
+            var refreshPrincipalId = refreshPrincipal.FindFirst(ClaimTypes.NameIdentifier)?.Value;
+
+            if (principalId == null || refreshPrincipalId == null || principalId != refreshPrincipalId)
+            {
+                return null;
+            }
+
+            // Get user from database
+            var user = await _dbContext.Users
+                .FirstOrDefaultAsync(u => u.UserName == refreshPrincipalId);
+
+            if (user == null)
+            {
+                return null;
+            }
+
+            var newToken = new TokenInfo();
+
+            newToken.AccessToken = await GenerateBearerTokenAsync(user);
+            newToken.RefreshToken = await GenerateRefreshTokenAsync(user);
+
+            return newToken;
+        }
+
+        private List<Claim> GetClaimsForUserAsync(User user)
+        {
+            return new List<Claim>
+           {
+               new Claim(ClaimTypes.Email, user.Email),
+               new Claim(ClaimTypes.NameIdentifier, user.UserName),
+               new Claim(ClaimTypes.Role, user.Role.ToString()),
+               new Claim(ClaimTypes.Sid, user.Id.ToString())
+           };
+        }
+
+        //Method for creating a ClaimsPrincipal from a JWT token
+        private ClaimsPrincipal GetPrincipalFromToken(string token)
+        {
+            return GetPrincipalFromToken(token, validateLifetime: false);
+        }
+
+        private ClaimsPrincipal GetPrincipalFromToken(string token, bool validateLifetime)
+        {
+            var tokenHandler = new JwtSecurityTokenHandler();
+            var tokenValidationParameters = new TokenValidationParameters
+            {
+                ValidateIssuer = false,
+                ValidateAudience = false,
+                ValidateIssuerSigningKey = true,
+                ValidateLifetime = validateLifetime,
+                IssuerSigningKey = new SymmetricSecurityKey(Encoding.UTF8.GetBytes(_tokenOptions.SigningKey))
+            };
+
+            SecurityToken securityToken;
+            var principal = tokenHandler.ValidateToken(token, tokenValidationParameters, out securityToken);
+            return principal;
+        }
+    }
+}

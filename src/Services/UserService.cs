@@ -1,0 +1,88 @@
+using Microsoft.EntityFrameworkCore;
+using TestAPI.Data;
+using TestAPI.Domain.Models;
+using TestAPI.Domain.Models.Database;
+using TestAPI.Domain.Models.Requests;
+using TestAPI.Exceptions;
+using TestAPI.Helpers;
+using TestAPI.Services.Interfaces;
+
+namespace TestAPI.Services
+{
+    public class UserService : IUserService
+    {
+        private readonly DatabaseContext _dbContext;
+
+        public UserService(DatabaseContext dbContext)
+        {
+            _dbContext = dbContext;
+        }
+
+        public async Task<IEnumerable<User>> GetAllAsync()
+        {
+            var response = await _dbContext.Users.Include(u => u.Address)
+                                                 .ToListAsync();
+            return response;
+        }
+
+        public async Task<User> GetAsync(int id)
+        {
+            var response = await _dbContext.Users.Include(u => u.Address)
+                                                 .FirstOrDefaultAsync(x => x.Id == id);
+            return response;
+        }
+
+        public async Task<int> AddAsync(User createUser)
+        {
+            var existingUser = await _dbContext.Users.FirstOrDefaultAsync(u => u.UserName == createUser.UserName
+                                                                               || u.Email == createUser.Email);
+
+            if (existingUser != null)
+            {
+                throw new UserModelException("Message-The account is already registered");
+            }
+
+            createUser.Role = Domain.Enums.Role.User;
+            createUser.Password = PasswordHelper.HashPassword(createUser.Password);
+
+            var result = await _dbContext.Users.AddAsync(createUser);
+            await _dbContext.SaveChangesAsync();
+
+            return result.Entity.Id;
+        }
+
+        public async Task<bool> UpdateAsync(int id, User updateUser)
+        {
+            var existingUser = await _dbContext.Users.FirstOrDefaultAsync(x => x.Id == id);
+
+            if (existingUser == null)
+            {
+                return false;
+            }
+
+            existingUser.Name = updateUser.Name;
+            existingUser.Surname = updateUser.Surname;
+            existingUser.Email = updateUser.Email;
+            existingUser.Address = updateUser.Address;
+            var result = _dbContext.Users.Update(existingUser);
+            await _dbContext.SaveChangesAsync();
+
+            return result != null;
+        }
+
+        public async Task<bool> RemoveAsync(int id)
+        {
+            var existingUser = await _dbContext.Users.FirstOrDefaultAsync(x => x.Id == id);
+
+            if (existingUser == null)
+            {
+                return false;
+            }
+
+            var result = _dbContext.Users.Remove(existingUser);
+            await _dbContext.SaveChangesAsync();
+
+            return result != null;
+        }
+    }
+}
