@@ -4,7 +4,6 @@ using Microsoft.IdentityModel.Tokens;
 using System.IdentityModel.Tokens.Jwt;
 using System.Security.Claims;
 using System.Text;
-using TestAPI.Controllers.Models.Database;
 using TestAPI.Controllers.Models.Responses;
 using TestAPI.Data;
 using TestAPI.Domain.Models;
@@ -51,7 +50,7 @@ namespace TestAPI.Services
             var jwtToken = new JwtSecurityToken(_tokenOptions.Issuer,
                 _tokenOptions.Audience,
                 claims,
-                issuedAt: DateTime.Now,
+                notBefore: DateTime.Now,
                 expires: expiryDate.DateTime,
                 signingCredentials: credentials);
 

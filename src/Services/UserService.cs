@@ -2,7 +2,6 @@ using Microsoft.EntityFrameworkCore;
 using TestAPI.Data;
 using TestAPI.Domain.Models;
 using TestAPI.Domain.Models.Database;
-using TestAPI.Domain.Models.Requests;
 using TestAPI.Exceptions;
 using TestAPI.Helpers;
 using TestAPI.Services.Interfaces;

@@ -1,0 +1,9 @@
+namespace TestAPI.Exceptions
+{
+    public class UserModelException : Exception
+    {
+        public UserModelException(string message) : base(message)
+        {
+        }
+    }
+}
