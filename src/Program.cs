@@ -16,6 +16,7 @@ builder.Services.AddDbContext<DatabaseContext>(options => options.UseSqlite(buil
 builder.Services.AddScoped<IUserService, UserService>();
 builder.Services.AddScoped<ITokenService, TokenService>();
 builder.Services.AddScoped<IAccountService, AccountService>();
+builder.Services.AddScoped<IProductService, ProductService>();
 builder.Services.AddScoped<AsyncUserFilter>();
 builder.Services.AddScoped<AsyncUserOrdersFilter>();
 builder.Services.AddValidatorsFromAssemblyContaining<Program>();
