@@ -17,6 +17,7 @@ builder.Services.AddScoped<IUserService, UserService>();
 builder.Services.AddScoped<ITokenService, TokenService>();
 builder.Services.AddScoped<IAccountService, AccountService>();
 builder.Services.AddScoped<IProductService, ProductService>();
+builder.Services.AddScoped<IOrderService, OrderService>();
 builder.Services.AddScoped<AsyncUserFilter>();
 builder.Services.AddScoped<AsyncUserOrdersFilter>();
 builder.Services.AddValidatorsFromAssemblyContaining<Program>();
