@@ -30,7 +30,7 @@ namespace TestAPI.Services
 
             var userClaims = GetClaimsForUserAsync(user);
 
-            var token = await Task.Run(() => CreateToken(expiry, userClaims));
+            var token = await Task.Run(() => CreateToken(expiry, userClaims, _tokenOptions.Audience));
             return token;
         }
 
@@ -40,15 +40,16 @@ namespace TestAPI.Services
 
             var userClaims = GetClaimsForUserAsync(user);
 
-            var token = await Task.Run(() => CreateToken(expiry, userClaims));
+            // A refresh token is meant for this service alone, not for the bearer audience.
+            var token = await Task.Run(() => CreateToken(expiry, userClaims, _tokenOptions.Issuer + "/refresh"));
             return token;
         }
-        private string CreateToken(DateTimeOffset expiryDate, IEnumerable<Claim> claims)
+        private string CreateToken(DateTimeOffset expiryDate, IEnumerable<Claim> claims, string audience)
         {
             var symmetricKey = new SymmetricSecurityKey(Encoding.ASCII.GetBytes(_tokenOptions.SigningKey));
             var credentials = new SigningCredentials(symmetricKey, "HS256");
             var jwtToken = new JwtSecurityToken(_tokenOptions.Issuer,
-                _tokenOptions.Audience,
+                audience,
                 claims,
                 notBefore: DateTime.Now,
                 expires: expiryDate.DateTime,
@@ -96,7 +97,7 @@ namespace TestAPI.Services
         {
             return new List<Claim>
            {
-               new Claim(ClaimTypes.Email, user.Email),
+               new Claim(ClaimTypes.Email, user.Email ?? string.Empty),
                new Claim(ClaimTypes.NameIdentifier, user.UserName),
                new Claim(ClaimTypes.Role, user.Role.ToString()),
                new Claim(ClaimTypes.Sid, user.Id.ToString())
@@ -104,12 +105,12 @@ namespace TestAPI.Services
         }
 
         //Method for creating a ClaimsPrincipal from a JWT token
-        private ClaimsPrincipal GetPrincipalFromToken(string token)
+        private ClaimsPrincipal? GetPrincipalFromToken(string token)
         {
             return GetPrincipalFromToken(token, validateLifetime: false);
         }
 
-        private ClaimsPrincipal GetPrincipalFromToken(string token, bool validateLifetime)
+        private ClaimsPrincipal? GetPrincipalFromToken(string token, bool validateLifetime)
         {
             var tokenHandler = new JwtSecurityTokenHandler();
             var tokenValidationParameters = new TokenValidationParameters
@@ -122,8 +123,16 @@ namespace TestAPI.Services
             };
 
             SecurityToken securityToken;
-            var principal = tokenHandler.ValidateToken(token, tokenValidationParameters, out securityToken);
-            return principal;
+            try
+            {
+                var principal = tokenHandler.ValidateToken(token, tokenValidationParameters, out securityToken);
+                return principal;
+            }
+            catch (Exception exception) when (exception is SecurityTokenException or ArgumentException)
+            {
+                // An expired, forged or malformed token is rejected.
+                return null;
+            }
         }
     }
 }

@@ -34,7 +34,7 @@ namespace TestAPI.Services
         public async Task<int> AddAsync(User createUser)
         {
             var existingUser = await _dbContext.Users.FirstOrDefaultAsync(u => u.UserName == createUser.UserName
-                                                                               || u.Email == createUser.Email);
+                                                                               || (createUser.Email != null && u.Email == createUser.Email));
 
             if (existingUser != null)
             {
@@ -52,11 +52,22 @@ namespace TestAPI.Services
 
         public async Task<bool> UpdateAsync(int id, User updateUser)
         {
-            var existingUser = await _dbContext.Users.FirstOrDefaultAsync(x => x.Id == id);
+            var existingUser = await _dbContext.Users.Include(u => u.Address)
+                                                     .FirstOrDefaultAsync(x => x.Id == id);
 
             if (existingUser == null)
             {
                 return false;
+            }
+
+            if (updateUser.Email != null && await _dbContext.Users.AnyAsync(u => u.Id != id && u.Email == updateUser.Email))
+            {
+                throw new UserModelException("Message-The e-mail is already registered");
+            }
+
+            if (existingUser.Address != null)
+            {
+                _dbContext.Remove(existingUser.Address);
             }
 
             existingUser.Name = updateUser.Name;

@@ -1,5 +1,9 @@
 using System.Net.Http.Json;
 using System.Text.Json;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.DependencyInjection;
+using TestAPI.Data;
+using TestAPI.Domain.Models.Database;
 
 namespace TestAPI.Tests
 {
@@ -30,6 +34,11 @@ namespace TestAPI.Tests
             var taken = await client.PostAsJsonAsync("/api/v1/users", new { userName = "reg1", password = "secret1", email = "other@example.com" });
             Assert.Equal(HttpStatusCode.BadRequest, taken.StatusCode);
             Assert.Contains("already registered", await taken.Content.ReadAsStringAsync());
+
+            foreach (var userName in new[] { "nomail1", "nomail2" })
+            {
+                Assert.Equal(HttpStatusCode.Created, (await client.PostAsJsonAsync("/api/v1/users", new { userName, password = "secret1" })).StatusCode);
+            }
         }
 
         [Fact]
@@ -43,6 +52,9 @@ namespace TestAPI.Tests
             var empty = await client.PostAsJsonAsync("/api/v2/account/signin", new { userName = "admin", password = "" });
             Assert.Equal(HttpStatusCode.Unauthorized, wrong.StatusCode);
             Assert.Equal(HttpStatusCode.BadRequest, empty.StatusCode);
+
+            await client.PostAsJsonAsync("/api/v1/users", new { userName = "signer", password = "secret1" });
+            await SignInAsync("signer", "secret1");
         }
 
         [Fact]
@@ -56,6 +68,11 @@ namespace TestAPI.Tests
 
             var users = await ClientWith(refreshed.GetProperty("accessToken").GetString()!).GetAsync("/api/v1/users");
             Assert.Equal(HttpStatusCode.OK, users.StatusCode);
+
+            var refreshToken = refreshed.GetProperty("refreshToken").GetString()!;
+            Assert.Equal(HttpStatusCode.Unauthorized, (await ClientWith(refreshToken).GetAsync("/api/v1/users")).StatusCode);
+            var invalid = await _factory.CreateClient().PostAsJsonAsync("/api/v1/token/refresh", new { accessToken = refreshToken, refreshToken = "invalid" });
+            Assert.Equal(HttpStatusCode.Unauthorized, invalid.StatusCode);
         }
 
         [Fact]
@@ -90,7 +107,11 @@ namespace TestAPI.Tests
         public async Task UpdateUser_StoresNewNameEmailAndAddress()
         {
             var id = await RegisterAsync("updater");
+            await RegisterAsync("taken");
             var user = await SignedInAsync("updater");
+            using var scope = _factory.Services.CreateScope();
+            var addresses = scope.ServiceProvider.GetRequiredService<DatabaseContext>().Set<Address>();
+            var addressCount = await addresses.CountAsync();
 
             var response = await user.PutAsJsonAsync($"/api/v1/users/{id}", new
             {
@@ -103,9 +124,13 @@ namespace TestAPI.Tests
             Assert.Equal("Ann", stored.GetProperty("name").GetString());
             Assert.Equal("ann@example.com", stored.GetProperty("email").GetString());
             Assert.Equal("Rome", stored.GetProperty("address").GetProperty("city").GetString());
+            Assert.Equal(addressCount, await addresses.CountAsync());
 
             var invalid = await user.PutAsJsonAsync($"/api/v1/users/{id}", new { userName = "updater", password = "1" });
             Assert.Equal(HttpStatusCode.BadRequest, invalid.StatusCode);
+
+            var takenEmail = await user.PutAsJsonAsync($"/api/v1/users/{id}", new { userName = "updater", password = "secret1", email = "taken@example.com" });
+            Assert.Equal(HttpStatusCode.BadRequest, takenEmail.StatusCode);
         }
 
         [Fact]
