@@ -28,26 +28,24 @@ namespace TestAPI.Services
         {
             var expiry = DateTimeOffset.Now.AddMinutes(15);
 
-            var userClaims = GetClaimsForUserAsync(user);
+            var userClaims = GetClaimsForUser(user);
 
-            var token = await Task.Run(() => CreateToken(expiry, userClaims, _tokenOptions.Audience));
-            return token;
+            return await Task.Run(() => CreateToken(expiry, userClaims, _tokenOptions.Audience));
         }
 
         public async Task<string> GenerateRefreshTokenAsync(User user)
         {
             var expiry = DateTimeOffset.Now.AddDays(30);
 
-            var userClaims = GetClaimsForUserAsync(user);
+            var userClaims = GetClaimsForUser(user);
 
             // A refresh token is meant for this service alone, not for the bearer audience.
-            var token = await Task.Run(() => CreateToken(expiry, userClaims, _tokenOptions.Issuer + "/refresh"));
-            return token;
+            return await Task.Run(() => CreateToken(expiry, userClaims, _tokenOptions.Issuer + "/refresh"));
         }
         private string CreateToken(DateTimeOffset expiryDate, IEnumerable<Claim> claims, string audience)
         {
             var symmetricKey = new SymmetricSecurityKey(Encoding.ASCII.GetBytes(_tokenOptions.SigningKey));
-            var credentials = new SigningCredentials(symmetricKey, "HS256");
+            var credentials = new SigningCredentials(symmetricKey, SecurityAlgorithms.HmacSha256);
             var jwtToken = new JwtSecurityToken(_tokenOptions.Issuer,
                 audience,
                 claims,
@@ -55,8 +53,7 @@ namespace TestAPI.Services
                 expires: expiryDate.DateTime,
                 signingCredentials: credentials);
 
-            var tokenHandler = new JwtSecurityTokenHandler().WriteToken(jwtToken);
-            return tokenHandler;
+            return new JwtSecurityTokenHandler().WriteToken(jwtToken);
         }
         public async Task<TokenInfo?> RefreshBearerTokenAsync(TokenInfo oldToken)
         {
@@ -93,7 +90,7 @@ namespace TestAPI.Services
             return newToken;
         }
 
-        private List<Claim> GetClaimsForUserAsync(User user)
+        private List<Claim> GetClaimsForUser(User user)
         {
             return new List<Claim>
            {
@@ -122,11 +119,9 @@ namespace TestAPI.Services
                 IssuerSigningKey = new SymmetricSecurityKey(Encoding.UTF8.GetBytes(_tokenOptions.SigningKey))
             };
 
-            SecurityToken securityToken;
             try
             {
-                var principal = tokenHandler.ValidateToken(token, tokenValidationParameters, out securityToken);
-                return principal;
+                return tokenHandler.ValidateToken(token, tokenValidationParameters, out _);
             }
             catch (Exception exception) when (exception is SecurityTokenException or ArgumentException)
             {
