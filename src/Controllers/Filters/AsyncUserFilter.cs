@@ -1,6 +1,7 @@
 using Microsoft.AspNetCore.Mvc.Filters;
 using Microsoft.AspNetCore.Mvc;
 using TestAPI.Services.Interfaces;
+using System.Security.Claims;
 using System.Threading.Tasks;
 using TestAPI.Domain.Enums;
 using Microsoft.AspNetCore.Routing;
@@ -11,7 +12,7 @@ namespace TestAPI.Controllers.Filters
 
         public async Task OnActionExecutionAsync(ActionExecutingContext context, ActionExecutionDelegate next)
         {
-            var userId = context.HttpContext.User.FindFirst("http://schemas.xmlsoap.org/ws/2005/05/identity/claims/sid")?.Value;
+            var userId = context.HttpContext.User.FindFirst(ClaimTypes.Sid)?.Value;
             var id = context.HttpContext.GetRouteData().Values["id"]?.ToString();
 
             if(userId != id)

@@ -1,5 +1,6 @@
 using Microsoft.AspNetCore.Mvc.Filters;
 using Microsoft.AspNetCore.Mvc;
+using System.Security.Claims;
 using System.Threading.Tasks;
 using TestAPI.Domain.Enums;
 using Microsoft.AspNetCore.Routing;
@@ -10,7 +11,7 @@ namespace TestAPI.Controllers.Filters
 
         public async Task OnActionExecutionAsync(ActionExecutingContext context, ActionExecutionDelegate next)
         {
-            var userId = context.HttpContext.User.FindFirst("http://schemas.xmlsoap.org/ws/2005/05/identity/claims/sid")?.Value;
+            var userId = context.HttpContext.User.FindFirst(ClaimTypes.Sid)?.Value;
             var routeUserId = context.HttpContext.GetRouteData().Values["userId"]?.ToString();
 
             if (userId != routeUserId)
