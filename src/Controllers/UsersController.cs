@@ -217,8 +217,8 @@ namespace TestAPI.Controllers
                 },
             };
 
-            var result2 = await _userService.UpdateAsync(id, user);
-            if (!result2) return NotFound();
+            var updated = await _userService.UpdateAsync(id, user);
+            if (!updated) return NotFound();
             else return Ok();
         }
         [HttpPut("{id}")]

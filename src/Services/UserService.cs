@@ -19,16 +19,14 @@ namespace TestAPI.Services
 
         public async Task<IEnumerable<User>> GetAllAsync()
         {
-            var response = await _dbContext.Users.Include(u => u.Address)
-                                                 .ToListAsync();
-            return response;
+            return await _dbContext.Users.Include(u => u.Address)
+                                         .ToListAsync();
         }
 
         public async Task<User> GetAsync(int id)
         {
-            var response = await _dbContext.Users.Include(u => u.Address)
-                                                 .FirstOrDefaultAsync(x => x.Id == id);
-            return response;
+            return await _dbContext.Users.Include(u => u.Address)
+                                         .FirstOrDefaultAsync(x => x.Id == id);
         }
 
         public async Task<int> AddAsync(User createUser)

@@ -7,7 +7,7 @@ namespace TestAPI.Controllers.Validators
     {
         public OrderRequestValidator() {
 
-            RuleFor(product => product.OrderProducts).NotNull().NotEmpty().Must(p => p is null || p.All(x => x.Quantity > 0 && x.ProductId > 0));
+            RuleFor(order => order.OrderProducts).NotNull().NotEmpty().Must(p => p is null || p.All(x => x.Quantity > 0 && x.ProductId > 0));
 
         }
     }

@@ -7,8 +7,8 @@ namespace TestAPI.Controllers.Validators
     {
         public UserLoginValidator()
         {
-            RuleFor(product => product.UserName).NotNull().NotEmpty();
-            RuleFor(product => product.Password).NotNull().NotEmpty();
+            RuleFor(login => login.UserName).NotNull().NotEmpty();
+            RuleFor(login => login.Password).NotNull().NotEmpty();
         }
     }
 }

@@ -6,9 +6,9 @@ namespace TestAPI.Controllers.Validators
     {
         public UserRequestValidator()
         {
-            RuleFor(product => product.UserName).NotNull().NotEmpty();
-            RuleFor(product => product.Password).NotNull().NotEmpty().MinimumLength(6);
-            RuleFor(product => product.Email).EmailAddress();
+            RuleFor(user => user.UserName).NotNull().NotEmpty();
+            RuleFor(user => user.Password).NotNull().NotEmpty().MinimumLength(6);
+            RuleFor(user => user.Email).EmailAddress();
         }
     }
 }

@@ -15,6 +15,6 @@ namespace TestAPI.Services.Interfaces
 
         public Task<bool> UpdateAsync(int id, Product product);
 
-        public Task<bool> RemoveAsync(int Id);
+        public Task<bool> RemoveAsync(int id);
     }
 }

@@ -15,6 +15,6 @@ namespace TestAPI.Services.Interfaces
 
         public Task<bool> UpdateAsync(int id, User user);
 
-        public Task<bool> RemoveAsync(int Id);
+        public Task<bool> RemoveAsync(int id);
     }
 }
